@@ -1,0 +1,10 @@
+namespace LordaVia.Common
+{
+    public class FPPath
+    {
+        public FPPath()
+        {
+
+        }
+    }
+}
