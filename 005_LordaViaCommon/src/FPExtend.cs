@@ -215,14 +215,14 @@ namespace LordaVia.Common
             return FPArray.Append(strContent, (dynamic)item, separator);
         }
         /// <summary>
-        /// 首部添加
+        /// 尾部添加
         /// </summary>
         public static string Push(this string strContent, object item)
         {
             return FPArray.Push(strContent, (dynamic)item);
         }
         /// <summary>
-        /// 首部添加
+        /// 尾部添加
         /// </summary>
         public static string Push(this string strContent, object item, string separator)
         {
