@@ -13,7 +13,7 @@ namespace LordaVia.Data
 	/// <summary>
 	/// Oracle数据库操作对象
 	/// </summary>
-	partial class OracleProvider : IDbProvider
+	public partial class OracleProvider : IDbProvider
 	{
 		/// <summary>
 		/// 数据表前缀

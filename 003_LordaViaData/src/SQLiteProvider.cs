@@ -8,7 +8,7 @@ namespace LordaVia.Data
     /// <summary>
     /// SQLite 数据库访问提供程序类
     /// </summary>
-    class SQLiteProvider : IDbProvider
+    public class SQLiteProvider : IDbProvider
     {
         /// <summary>
         /// 实例化 DbProviderFactory 对象
