@@ -16,8 +16,8 @@ namespace LordaVia.NET
             context.BeginRequest += new EventHandler(ReUrl_BeginRequest);
         }
 
-        private string webpath = WebConfig.WebPath;
-        private string homepath = WebConfig.HomePath;
+        private string webpath = FPWebConfig.GetAppSetting("webpath", "/");
+        private string homepath = FPWebConfig.GetAppSetting("homepath");
         private string rawpath = "";
         private string curpath = "";
         private string sitepath = "";
@@ -43,8 +43,8 @@ namespace LordaVia.NET
                 //系统命令
                 if (rawUrl.EndsWith("/_reset"))
                 {
-                    WebConfig.ReSet();
-                    LordaVia.Common.FPConfig.ReSet();
+                    FPWebConfig.ReSet();
+                    LordaVia.Common.FPWebConfig.ReSet();
                     ShowMsg(context, "系统重置成功！");
                 }
 
@@ -76,7 +76,7 @@ namespace LordaVia.NET
                 //目录编译设置
                 //-1没有访问权限 0不编译 1动态编译 2重新编译
                 int bflag = 0;
-                string bpath = LordaVia.Common.FPConfig.GetPathAppSetting(webpath + sitepath, "builder", "null");
+                string bpath = LordaVia.Common.FPWebConfig.GetPathAppSetting(webpath + sitepath, "builder", "null");
                 if (bpath != "null")
                 {
                     bflag = LordaVia.Common.FPUtils.StrToInt(bpath, 1);
@@ -139,7 +139,7 @@ namespace LordaVia.NET
                             {
                                 if (CheckController(controllerpath, viewfilepath))
                                 {
-                                    string runcon = LordaVia.Common.FPConfig.GetPathAppSetting(webpath + sitepath, "controller");
+                                    string runcon = LordaVia.Common.FPWebConfig.GetPathAppSetting(webpath + sitepath, "controller");
                                     //对检查一个目录是否有控制器进行检测
                                     if (runcon == "" && !File.Exists(FPFile.GetMapPath(controllerpath + "_controller.aspx")))
                                     {
@@ -153,7 +153,7 @@ namespace LordaVia.NET
                             {
                                 if (!File.Exists(FPFile.GetMapPath(viewfilepath)))
                                 {
-                                    string runcon = LordaVia.Common.FPConfig.GetPathAppSetting(webpath + sitepath, "controller");
+                                    string runcon = LordaVia.Common.FPWebConfig.GetPathAppSetting(webpath + sitepath, "controller");
                                     //对检查一个目录是否有控制器进行检测
                                     if (runcon == "" && !File.Exists(FPFile.GetMapPath(controllerpath + "_controller.aspx")))
                                     {
@@ -185,9 +185,9 @@ namespace LordaVia.NET
                             {
                                 if (CheckView(controllerpath, viewfilepath))
                                 {
-                                    string runcon = LordaVia.Common.FPConfig.GetPathAppSetting(webpath + sitepath, "controller");
-                                    string importpath = LordaVia.Common.FPConfig.GetPathAppSetting(webpath + sitepath, "import");
-                                    int rootflag = FPUtils.StrToInt(LordaVia.Common.FPConfig.GetPathAppSetting(webpath + sitepath, "pathtype"), 1);
+                                    string runcon = LordaVia.Common.FPWebConfig.GetPathAppSetting(webpath + sitepath, "controller");
+                                    string importpath = LordaVia.Common.FPWebConfig.GetPathAppSetting(webpath + sitepath, "import");
+                                    int rootflag = FPUtils.StrToInt(LordaVia.Common.FPWebConfig.GetPathAppSetting(webpath + sitepath, "pathtype"), 1);
                                     FPViews.BuildView(runcon, importpath, rootflag, controllerpath, viewfilepath);
                                 }
                             }
@@ -195,9 +195,9 @@ namespace LordaVia.NET
                             {
                                 if (!File.Exists(FPFile.GetMapPath(viewfilepath)))
                                 {
-                                    string runcon = LordaVia.Common.FPConfig.GetPathAppSetting(webpath + sitepath, "controller");
-                                    string importpath = LordaVia.Common.FPConfig.GetPathAppSetting(webpath + sitepath, "import");
-                                    int rootflag = FPUtils.StrToInt(LordaVia.Common.FPConfig.GetPathAppSetting(webpath + sitepath, "pathtype"), 1);
+                                    string runcon = LordaVia.Common.FPWebConfig.GetPathAppSetting(webpath + sitepath, "controller");
+                                    string importpath = LordaVia.Common.FPWebConfig.GetPathAppSetting(webpath + sitepath, "import");
+                                    int rootflag = FPUtils.StrToInt(LordaVia.Common.FPWebConfig.GetPathAppSetting(webpath + sitepath, "pathtype"), 1);
                                     FPViews.BuildView(runcon, importpath, rootflag, controllerpath, viewfilepath);
                                 }
                             }
@@ -230,7 +230,7 @@ namespace LordaVia.NET
             {
                 return false;
             }
-            string settmap = FPFile.GetMapPath(FPConfig.GetWebConfigPath(webpath + sitepath));
+            string settmap = FPFile.GetMapPath(FPWebConfig.GetWebConfigPath(webpath + sitepath));
             if (File.Exists(settmap))
             {
                 DateTime tagtime = File.GetLastWriteTime(settmap);
@@ -272,7 +272,7 @@ namespace LordaVia.NET
             }
             DateTime asptime = File.GetLastWriteTime(mappath);
             //取得webconfig文件修改时间
-            string settmap = FPFile.GetMapPath(FPConfig.GetWebConfigPath(webpath + sitepath));
+            string settmap = FPFile.GetMapPath(FPWebConfig.GetWebConfigPath(webpath + sitepath));
             if (File.Exists(settmap))
             {
                 DateTime tagtime = File.GetLastWriteTime(settmap);
