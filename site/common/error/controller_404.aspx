@@ -1,0 +1,2 @@
+<%@ Page Language="C#" %>
+<html><body>No controller was found for this page.</body></html>

@@ -1,0 +1,2 @@
+<%@ Page Language="C#" %>
+<html><body>The page was not found.</body></html>

@@ -1,0 +1,1 @@
+<h1>Demo header</h1>

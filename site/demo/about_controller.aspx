@@ -1,0 +1,1 @@
+<html><body>About page from its controller view</body></html>

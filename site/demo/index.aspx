@@ -1,0 +1,7 @@
+<html>
+<body>
+<%include(_header.aspx)%>
+<p>Extension: <%= Path.GetExtension("notes.txt") %></p>
+<a href="about">About</a>
+</body>
+</html>

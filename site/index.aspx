@@ -1,0 +1,2 @@
+<%@ Page Language="C#" %>
+<html><body><a href="demo/">Demo views</a></body></html>

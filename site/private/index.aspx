@@ -1,0 +1,2 @@
+<%@ Page Language="C#" %>
+<html><body>Private page</body></html>

@@ -1,0 +1,113 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using Xunit;
+
+namespace LordaVia.Tests
+{
+    /// <summary>
+    /// Serves a copy of site/ through start.sh (fastcgi-mono-server4 behind nginx) on 127.0.0.1.
+    /// </summary>
+    public class SiteHost : IDisposable
+    {
+        public readonly string Site = Path.Combine(Path.GetTempPath(), "lordavia-" + Guid.NewGuid().ToString("N"));
+        private readonly Process server;
+        private readonly int port;
+
+        public SiteHost()
+        {
+            string root = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(root, "start.sh"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
+            CopyDir(Path.Combine(root, "site"), Site);
+            Directory.CreateDirectory(Path.Combine(Site, "bin"));
+            foreach (string dll in new[] { "LordaVia.NET.dll", "LordaVia.Common.dll", "Newtonsoft.Json.dll" })
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll), Path.Combine(Site, "bin", dll));
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            server = Process.Start(new ProcessStartInfo("bash", string.Format("\"{0}\" \"{1}\" {2}", Path.Combine(root, "start.sh"), Site, port)) { UseShellExecute = false });
+            for (int i = 0; ; i++)
+            {
+                try { Get("/"); break; }
+                catch (WebException) { if (i == 120) throw; Thread.Sleep(500); }
+            }
+        }
+
+        public string Get(string path)
+        {
+            using (var client = new WebClient { Encoding = Encoding.UTF8 })
+                return client.DownloadString("http://127.0.0.1:" + port + path);
+        }
+
+        private static void CopyDir(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from)) File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
+            foreach (string dir in Directory.GetDirectories(from))
+                if (Path.GetFileName(dir) != "bin" && Path.GetFileName(dir) != "runtime") CopyDir(dir, Path.Combine(to, Path.GetFileName(dir)));
+        }
+
+        public void Dispose()
+        {
+            Process.Start("kill", "-TERM " + server.Id).WaitForExit();
+            server.WaitForExit(30000);
+            Directory.Delete(Site, true);
+        }
+    }
+
+    public class SiteTests : IClassFixture<SiteHost>
+    {
+        private readonly SiteHost host;
+
+        public SiteTests(SiteHost host)
+        {
+            this.host = host;
+        }
+
+        [Fact]
+        public void ViewIsCompiledWithItsIncludeAndRebuiltWhenTheIncludeChanges()
+        {
+            string page = host.Get("/demo/");
+            Assert.Contains("<h1>Demo header</h1>", page);
+            Assert.Contains("Extension: .txt", page);
+            Assert.Contains("href=\"/demo/about\"", page);
+            Assert.True(File.Exists(Path.Combine(host.Site, "common/runtime/demo/index.aspx")));
+
+            string header = Path.Combine(host.Site, "demo/_header.aspx");
+            File.WriteAllText(header, "<h1>Changed header</h1>");
+            File.SetLastWriteTime(header, DateTime.Now.AddSeconds(5));
+            host.Get("/demo/index.aspx");
+            Assert.Contains("<h1>Changed header</h1>", File.ReadAllText(Path.Combine(host.Site, "common/runtime/demo/index.aspx")));
+            // The host notices the rebuilt page through its own file watch, a moment later.
+            for (int i = 0; i < 40 && !host.Get("/demo/index.aspx").Contains("Changed header"); i++) Thread.Sleep(500);
+            Assert.Contains("<h1>Changed header</h1>", host.Get("/demo/index.aspx"));
+        }
+
+        [Fact]
+        public void RequestsAreRoutedToPagesOrRefused()
+        {
+            Assert.Contains("The page was not found.", host.Get("/demo/missing.aspx"));
+            Assert.Contains("Access to this path is forbidden.", host.Get("/common/runtime/demo/index.aspx"));
+            Assert.Contains("包含文件类型不能访问", host.Get("/demo/_header.aspx"));
+            Assert.Contains("About page from its controller view", host.Get("/demo/about"));
+            Assert.Contains("No controller was found for this page.", host.Get("/demo/nothing"));
+            Assert.Contains("Access to this path is forbidden.", host.Get("/private/"));
+        }
+
+        [Fact]
+        public void CommandsBuildAndReset()
+        {
+            string built = Path.Combine(host.Site, "common/runtime/demo/index.aspx");
+            if (File.Exists(built)) File.Delete(built);
+            Assert.Contains("视图编译成功", host.Get("/demo/_build?index.aspx"));
+            Assert.Contains("<h1>", File.ReadAllText(built));
+            Assert.Contains("该目录不允许编译", host.Get("/private/_build"));
+            Assert.Contains("系统重置成功", host.Get("/_reset"));
+        }
+    }
+}
