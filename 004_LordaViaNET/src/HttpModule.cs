@@ -44,7 +44,6 @@ namespace LordaVia.NET
                 if (rawUrl.EndsWith("/_reset"))
                 {
                     FPWebConfig.ReSet();
-                    LordaVia.Common.FPWebConfig.ReSet();
                     ShowMsg(context, "系统重置成功！");
                 }
 
