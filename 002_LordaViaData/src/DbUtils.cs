@@ -44,11 +44,12 @@ namespace LordaVia.Data
         }
 
         /// <summary>
-        /// 转义LIKE通配符%和_(引号已由调用方处理)
+        /// 字符串值原样返回：调用方已把单引号写成两个，Oracle字符串字面量无需再转义；
+        /// 给定的SQL没有ESCAPE子句，%和_保持其在LIKE中的含义
         /// </summary>
         public static string RegEsc(string str)
         {
-            return str.Replace("%", "\\%").Replace("_", "\\_");
+            return str;
         }
 
         /// <summary>

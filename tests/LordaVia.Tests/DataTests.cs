@@ -39,12 +39,13 @@ namespace LordaVia.Tests
         [Fact]
         public void WhereWritesEachConditionKind()
         {
-            Assert.Equal("id IN(1,'a''b') OR (1=0 AND (title LIKE '%a%' OR title LIKE '%b\\_c%'))",
+            Assert.Equal("id IN(1,'a''b') OR (1=0 AND (title LIKE '%a%' OR title LIKE '%b_c%'))",
                 db.CreateWhere(new SqlParam(SqlType.AND, "id", WhereType.In, "1,a'b"), new SqlParam(SqlType.OR, "(id", WhereType.In, ""),
                     new SqlParam(SqlType.AND, "title)", WhereType.Like, "a b_c")));
             Assert.Equal("((','||tags||',') LIKE '%,1,%' OR (','||tags||',') LIKE '%,2,%') AND ext LIKE '%\"color\":\"red\"%' AND (a IS NULL  AND b IS NULL ) AND x=y",
                 db.CreateWhere(new SqlParam(SqlType.AND, "tags", WhereType.Contain, "1,2"), new SqlParam(SqlType.AND, "ext[color]", WhereType.Equal, "red"),
                     new SqlParam(SqlType.AND, "a,b", WhereType.IsNull, ""), new SqlParam(SqlType.AND, "x=y", WhereType.Otherwise, "")));
+            Assert.Equal("name='john_doe'", db.CreateWhere<Tag>(new SqlParam(SqlType.AND, "name", WhereType.Equal, "john_doe")));
         }
 
         [Fact]
