@@ -183,7 +183,7 @@ namespace LordaVia.Data
 					string temp_value = SqlParam.Value.ToString().Replace("'", "''");
 					if (temp_value.IndexOf("[") >= 0 && temp_value.IndexOf("]") >= 0 && SqlParam.WhereType != WhereType.Like && SqlParam.WhereType != WhereType.NotLike)
 					{
-						sb.AppendFormat("{0}{1}{2}", temp_paramname, DbUtils.GetWhereTypeString(SqlParam.WhereType), DbUtils.RegEsc(temp_value));
+						sb.AppendFormat("{0}{1}'{2}'", temp_paramname, DbUtils.GetWhereTypeString(SqlParam.WhereType), DbUtils.RegEsc(temp_value));
 					}
 					else
 					{
@@ -499,13 +499,13 @@ namespace LordaVia.Data
 									{
 										temp_str += " AND ";
 									}
-									temp_str += string.Format("{0}=''", field);
+									temp_str += string.Format("{0} IS NULL", field);
 								}
 								sb.Append("(" + temp_str + ")");
 							}
 							else
 							{
-								sb.AppendFormat("{0}=''", temp_paramname);
+								sb.AppendFormat("{0} IS NULL", temp_paramname);
 							}
 						}
 						else
@@ -558,10 +558,10 @@ namespace LordaVia.Data
 								}
 							}
 						}
-						if (isEnd)
-						{
-							sb.Append(")");
-						}
+					}
+					if (isEnd)
+					{
+						sb.Append(")");
 					}
 				}
 			}
@@ -621,7 +621,7 @@ namespace LordaVia.Data
 					string temp_value = SqlParam.Value.ToString().Replace("'", "''");
 					if (temp_value.IndexOf("[") >= 0 && temp_value.IndexOf("]") >= 0 && SqlParam.WhereType != WhereType.Like && SqlParam.WhereType != WhereType.NotLike)
 					{
-						sb.AppendFormat("{0}{1}{2}", temp_paramname, DbUtils.GetWhereTypeString(SqlParam.WhereType), DbUtils.RegEsc(temp_value));
+						sb.AppendFormat("{0}{1}'{2}'", temp_paramname, DbUtils.GetWhereTypeString(SqlParam.WhereType), DbUtils.RegEsc(temp_value));
 					}
 					else
 					{
@@ -937,13 +937,13 @@ namespace LordaVia.Data
 									{
 										temp_str += " AND ";
 									}
-									temp_str += string.Format("{0}=''", field);
+									temp_str += string.Format("{0} IS NULL", field);
 								}
 								sb.Append("(" + temp_str + ")");
 							}
 							else
 							{
-								sb.AppendFormat("{0}=''", temp_paramname);
+								sb.AppendFormat("{0} IS NULL", temp_paramname);
 							}
 						}
 						else
@@ -955,8 +955,8 @@ namespace LordaVia.Data
 								if (prop.Name == temp_paramname)
 								{
 									bHasProperty = true;
-									if (prop.PropertyType == typeof(string) || prop.PropertyType == typeof(DateTime)
-										|| prop.PropertyType == typeof(DateTime?))
+									if (Map_name == "" && (prop.PropertyType == typeof(string) || prop.PropertyType == typeof(DateTime)
+										|| prop.PropertyType == typeof(DateTime?)))
 									{
 										if (SqlParam.WhereType == WhereType.Gte || SqlParam.WhereType == WhereType.Gt
 											|| SqlParam.WhereType == WhereType.Lt || SqlParam.WhereType == WhereType.Lte
@@ -1058,10 +1058,10 @@ namespace LordaVia.Data
 								}
 							}
 						}
-						if (isEnd)
-						{
-							sb.Append(")");
-						}
+					}
+					if (isEnd)
+					{
+						sb.Append(")");
 					}
 				}
 			}
@@ -1120,7 +1120,9 @@ namespace LordaVia.Data
 					string temp_value = SqlParam.Value.ToString().Replace("'", "''");
 					if (temp_value.IndexOf("[") >= 0 && temp_value.IndexOf("]") >= 0 && SqlParam.WhereType != WhereType.Like && SqlParam.WhereType != WhereType.NotLike)
 					{
-						sb.AppendFormat("{0}{1}{2}", temp_paramname, DbUtils.GetWhereTypeString(SqlParam.WhereType), DbUtils.RegEsc(temp_value));
+						string temp_str = temp_paramname + "_" + dbparamlist.Count;
+						sb.AppendFormat("{0}{1}:{2}", temp_paramname, DbUtils.GetWhereTypeString(SqlParam.WhereType), temp_str);
+						dbparamlist.Add(MakeParam(temp_str, SqlParam.Value));
 					}
 					else
 					{
@@ -1436,13 +1438,13 @@ namespace LordaVia.Data
 									{
 										temp_str += " AND ";
 									}
-									temp_str += string.Format("{0}=''", field);
+									temp_str += string.Format("{0} IS NULL", field);
 								}
 								sb.Append("(" + temp_str + ")");
 							}
 							else
 							{
-								sb.AppendFormat("{0}=''", temp_paramname);
+								sb.AppendFormat("{0} IS NULL", temp_paramname);
 							}
 						}
 						else
@@ -1489,10 +1491,10 @@ namespace LordaVia.Data
 								dbparamlist.Add(param);
 							}
 						}
-						if (isEnd)
-						{
-							sb.Append(")");
-						}
+					}
+					if (isEnd)
+					{
+						sb.Append(")");
 					}
 				}
 			}
@@ -1568,7 +1570,9 @@ namespace LordaVia.Data
 					}
 					if (temp_value.IndexOf("[") >= 0 && temp_value.IndexOf("]") >= 0 && SqlParam.WhereType != WhereType.Like && SqlParam.WhereType != WhereType.NotLike)
 					{
-						sb.AppendFormat("{0}.{1}{2}{3}", temp_tableName, temp_paramname, DbUtils.GetWhereTypeString(SqlParam.WhereType), DbUtils.RegEsc(temp_value));
+						string temp_str = temp_paramname + "_" + dbparamlist.Count;
+						sb.AppendFormat("{0}.{1}{2}:{3}", temp_tableName, temp_paramname, DbUtils.GetWhereTypeString(SqlParam.WhereType), temp_str);
+						dbparamlist.Add(MakeInParam(temp_str, SqlParam.Value));
 					}
 					else
 					{
@@ -1885,13 +1889,13 @@ namespace LordaVia.Data
 									{
 										temp_str += " AND ";
 									}
-									temp_str += string.Format("{0}.{1}=''", temp_tableName, field);
+									temp_str += string.Format("{0}.{1} IS NULL", temp_tableName, field);
 								}
 								sb.Append("(" + temp_str + ")");
 							}
 							else
 							{
-								sb.AppendFormat("{0}.{1}=''", temp_tableName, temp_paramname);
+								sb.AppendFormat("{0}.{1} IS NULL", temp_tableName, temp_paramname);
 							}
 						}
 						else
@@ -1941,10 +1945,10 @@ namespace LordaVia.Data
 								dbparamlist.Add(param);
 							}
 						}
-						if (isEnd)
-						{
-							sb.Append(")");
-						}
+					}
+					if (isEnd)
+					{
+						sb.Append(")");
 					}
 				}
 			}
@@ -2031,6 +2035,7 @@ namespace LordaVia.Data
 			StringBuilder sb_field = new StringBuilder();
 			string fromtablename = string.Format("{0}", tableName);
 			string idkeys = "";
+			string fieldnames = "";
 			if (dbparamlist == null)
 			{
 				dbparamlist = new List<DbParameter>();
@@ -2073,7 +2078,7 @@ namespace LordaVia.Data
 					//如果是LeftJoin
 					if (attrInfo.Number > 0)
 					{
-						fromtablename = string.Format("({0} LEFT JOIN {1} AS {2} ON {2}.{3}={4}.{5})", fromtablename,
+						fromtablename = string.Format("({0} LEFT JOIN {1} {2} ON {2}.{3}={4}.{5})", fromtablename,
 							m_db_prefix + attrInfo.TableName, m_db_prefix + attrInfo.TableName + attrInfo.Number, attrInfo.ColName,
 							tableName, prop.Name);
 					}
@@ -2093,6 +2098,8 @@ namespace LordaVia.Data
 					sb_field.Append(fieldname);
 				else
 					sb_field.Append("," + fieldname);
+				//分页外层按结果列名读取
+				fieldnames = FPArray.Push(fieldnames, attrInfo.IsTempField ? fieldname : prop.Name);
 			}
 			string sqlkey = "1=1";
 			string orderbystr = "";
@@ -2154,25 +2161,29 @@ namespace LordaVia.Data
 					orderbystr = FPArray.Push(orderbystr, string.Format("{0}.{1} {2} NULLS LAST", tableName, temp_key, orderby.ToString()));
 				}
 			}
+			if (orderbystr != "")
+			{
+				orderbystr = " ORDER BY " + orderbystr;
+			}
 			StringBuilder sb_sql = new StringBuilder();
 			if (pageindex == 1)
 			{
 				if (pagesize == 0)
 				{
-					sb_sql.AppendFormat("SELECT {0} FROM {1} WHERE {2} ORDER BY {3}", sb_field, fromtablename, sqlkey, orderbystr);
+					sb_sql.AppendFormat("SELECT {0} FROM {1} WHERE {2}{3}", sb_field, fromtablename, sqlkey, orderbystr);
 				}
 				else
 				{
-					sb_sql.AppendFormat("SELECT {0} FROM (SELECT {0} FROM {1} ORDER BY {2}) {1} WHERE ROWNUM <= {3} AND {4}",
-						sb_field, fromtablename, orderbystr, pagesize, sqlkey);
+					sb_sql.AppendFormat("SELECT {5} FROM (SELECT {0} FROM {1} WHERE {4}{2}) WHERE ROWNUM <= {3}",
+						sb_field, fromtablename, orderbystr, pagesize, sqlkey, fieldnames);
 				}
 			}
 			else
 			{
 				int m = pagesize * (pageindex - 1);
 				int n = pagesize * pageindex + 1;
-				sb_sql.AppendFormat("SELECT {0} FROM (SELECT {0},ROWNUM rn FROM (SELECT {0} FROM {1} ORDER BY {3}) {1} WHERE ROWNUM < {2} AND {4} ) {1} WHERE rn>{5} AND {4} ORDER BY {3}",
-				sb_field, fromtablename, n, orderbystr, sqlkey, m);
+				sb_sql.AppendFormat("SELECT {6} FROM (SELECT {6},ROWNUM rn FROM (SELECT {0} FROM {1} WHERE {4}{3}) WHERE ROWNUM < {2}) WHERE rn>{5} ORDER BY rn",
+				sb_field, fromtablename, n, orderbystr, sqlkey, m, fieldnames);
 			}
 			return sb_sql.ToString();
 		}
@@ -2522,6 +2533,10 @@ namespace LordaVia.Data
 		/// <returns>Avg SQL语句</returns>
 		public string CreateAvg<T>(string colname, List<DbParameter> dbparamlist = null, params SqlParam[] sqlparams)
 		{
+			if (dbparamlist == null)
+			{
+				dbparamlist = new List<DbParameter>();
+			}
 			Type temp_type = typeof(T);
 			StringBuilder sb_sql = new StringBuilder();
 			string tablename = m_db_prefix + DbUtils.GetModelTable(temp_type);

@@ -27,6 +27,8 @@ namespace LordaVia.Tests
         [AttrInfo(IsGuid = true)]
         public string code { get; set; }
         public string name { get; set; }
+        [AttrInfo(IsLeftJoin = true, TableName = "user", ColName = "id", Number = 2)]
+        public int? editor { get; set; }
     }
 
     public class DataTests
@@ -34,6 +36,7 @@ namespace LordaVia.Tests
         private readonly OracleProvider db = new OracleProvider("fp_");
 
         private const string Fields = "fp_article.id,fp_article.title,fp_article.uid,fp_user.name AS username";
+        private const string Names = "id,title,uid,username";
         private const string From = "(fp_article LEFT JOIN fp_user ON fp_user.id=fp_article.uid)";
 
         [Fact]
@@ -45,18 +48,20 @@ namespace LordaVia.Tests
             Assert.Equal("((','||tags||',') LIKE '%,1,%' OR (','||tags||',') LIKE '%,2,%') AND ext LIKE '%\"color\":\"red\"%' AND (a IS NULL  AND b IS NULL ) AND x=y",
                 db.CreateWhere(new SqlParam(SqlType.AND, "tags", WhereType.Contain, "1,2"), new SqlParam(SqlType.AND, "ext[color]", WhereType.Equal, "red"),
                     new SqlParam(SqlType.AND, "a,b", WhereType.IsNull, ""), new SqlParam(SqlType.AND, "x=y", WhereType.Otherwise, "")));
-            Assert.Equal("name='john_doe'", db.CreateWhere<Tag>(new SqlParam(SqlType.AND, "name", WhereType.Equal, "john_doe")));
+            Assert.Equal("name='john_doe' AND name LIKE '%\"color\":\"red\"%' AND code='[draft] x'", db.CreateWhere<Tag>(new SqlParam(SqlType.AND, "name", WhereType.Equal, "john_doe"),
+                new SqlParam(SqlType.AND, "name[color]", WhereType.Equal, "red"), new SqlParam(SqlType.AND, "code", WhereType.Equal, "[draft] x")));
         }
 
         [Fact]
         public void WhereWithParametersNumbersRepeatedFields()
         {
             var ps = new List<DbParameter>();
-            Assert.Equal("(n>:n OR n IS NULL) AND n=:n1 AND title=[col]",
+            Assert.Equal("(n>:n OR n IS NULL) AND n=:n1 AND (memo IS NULL OR title=:title_2)",
                 db.CreateWhere(ps, new SqlParam(SqlType.AND, "n", WhereType.Gt, 1), new SqlParam(SqlType.AND, "n", WhereType.Equal, 5),
-                    new SqlParam(SqlType.AND, "title", WhereType.Equal, "[col]")));
-            Assert.Equal(new[] { ":n", ":n1" }, ps.ConvertAll(p => p.ParameterName));
+                    new SqlParam(SqlType.AND, "(memo", WhereType.EqOrEmpty, ""), new SqlParam(SqlType.OR, "title)", WhereType.Equal, "[draft] x")));
+            Assert.Equal(new[] { ":n", ":n1", ":title_2" }, ps.ConvertAll(p => p.ParameterName));
             Assert.Equal(5, ps[1].Value);
+            Assert.Equal("[draft] x", ps[2].Value);
         }
 
         [Fact]
@@ -65,14 +70,19 @@ namespace LordaVia.Tests
             var ps = new List<DbParameter>();
             Assert.Equal("SELECT " + Fields + " FROM " + From + " WHERE 1=1 ORDER BY fp_article.id DESC NULLS LAST",
                 db.CreateSelect<Article>(ps));
-            Assert.Equal("SELECT " + Fields + " FROM (SELECT " + Fields + " FROM " + From + " ORDER BY fp_article.id ASC NULLS LAST) " + From
-                + " WHERE ROWNUM <= 10 AND 1=1 AND fp_user.name=:name",
-                db.CreateSelect<Article>(10, 1, OrderBy.ASC, ps, new SqlParam(SqlType.AND, "username", WhereType.Equal, "bob")));
+            Assert.Equal("SELECT " + Names + " FROM (SELECT " + Fields + " FROM " + From + " WHERE 1=1 AND fp_user.name=:name AND fp_article.title=:title_1"
+                + " ORDER BY fp_article.id ASC NULLS LAST) WHERE ROWNUM <= 10",
+                db.CreateSelect<Article>(10, 1, OrderBy.ASC, ps, new SqlParam(SqlType.AND, "username", WhereType.Equal, "bob"),
+                    new SqlParam(SqlType.AND, "title", WhereType.Equal, "[draft]")));
             Assert.Equal("bob", ps[0].Value);
+            Assert.Equal("[draft]", ps[1].Value);
             string order = "fp_article.title ASC NULLS LAST,fp_article.id DESC NULLS LAST";
-            Assert.Equal("SELECT " + Fields + " FROM (SELECT " + Fields + ",ROWNUM rn FROM (SELECT " + Fields + " FROM " + From + " ORDER BY " + order + ") "
-                + From + " WHERE ROWNUM < 31 AND 1=1 ) " + From + " WHERE rn>20 AND 1=1 ORDER BY " + order,
-                db.CreateSelect<Article>(10, 3, ps, new SqlParam(SqlType.SqlOrderBy, "title", WhereType.Equal, "ASC")));
+            Assert.Equal("SELECT " + Names + " FROM (SELECT " + Names + ",ROWNUM rn FROM (SELECT " + Fields + " FROM " + From + " WHERE 1=1 AND fp_article.title IS NULL"
+                + " ORDER BY " + order + ") WHERE ROWNUM < 31) WHERE rn>20 ORDER BY rn",
+                db.CreateSelect<Article>(10, 3, ps, new SqlParam(SqlType.SqlOrderBy, "title", WhereType.Equal, "ASC"),
+                    new SqlParam(SqlType.AND, "title", WhereType.EqOrEmpty, "")));
+            Assert.Equal("SELECT fp_Tag.code,fp_Tag.name,fp_Tag.editor FROM (fp_Tag LEFT JOIN fp_user fp_user2 ON fp_user2.id=fp_Tag.editor) WHERE 1=1",
+                db.CreateSelect<Tag>(ps));
         }
 
         [Fact]
@@ -107,6 +117,7 @@ namespace LordaVia.Tests
             Assert.Equal("SELECT MAX(id) FROM fp_article", db.CreateMax<Article>("[id]", ps));
             Assert.Equal("SELECT SUM(uid) FROM fp_article", db.CreateSum<Article>("uid", ps));
             Assert.Equal("SELECT AVG(uid) FROM fp_article", db.CreateAvg<Article>("uid"));
+            Assert.Equal("SELECT AVG(uid) FROM fp_article WHERE id=:id", db.CreateAvg<Article>("uid", null, new SqlParam(SqlType.AND, "id", WhereType.Equal, 2)));
             Assert.Equal("SELECT * FROM fp_log", db.CreateTable("FP_log", "", ps));
         }
 
