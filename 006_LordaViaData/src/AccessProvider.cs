@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Data.Common;
 using System.Data.OleDb;
 using System.Data;
@@ -109,9 +110,9 @@ namespace LordaVia.Data
             
             OleDbParameter param;
             if (Size > 0)
-                param = new OleDbParameter(ParamName, (OleDbType)DbType, Size);
+                param = new OleDbParameter { ParameterName = ParamName, DbType = DbType, Size = Size };
             else
-                param = new OleDbParameter(ParamName, (OleDbType)DbType);
+                param = new OleDbParameter { ParameterName = ParamName, DbType = DbType };
 
             return param;
         }
@@ -169,7 +170,8 @@ namespace LordaVia.Data
                 }
                 string WhereValue = param.Value.ToString().Replace("'", "''");
 
-                if (WhereValue.IndexOf("[") >= 0 && WhereValue.IndexOf("]") >= 0 && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
+                //值只是一个[字段名]时与该字段比较，其他值按值处理
+                if (Regex.IsMatch(WhereValue, @"^\[[^\[\]]+\]$") && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
                 {
                     str.AppendFormat("[{0}]{1}{2}", WhereKey, DbUtils.GetWhereTypeString(param.WhereType), DbUtils.RegEsc(WhereValue));
                     if (left_flag)
@@ -665,7 +667,8 @@ namespace LordaVia.Data
                 }
                 string WhereValue = param.Value.ToString().Replace("'", "''");
 
-                if (WhereValue.IndexOf("[") >= 0 && WhereValue.IndexOf("]") >= 0 && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
+                //值只是一个[字段名]时与该字段比较，其他值按值处理
+                if (Regex.IsMatch(WhereValue, @"^\[[^\[\]]+\]$") && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
                 {
                     str.AppendFormat("[{0}]{1}{2}", WhereKey, DbUtils.GetWhereTypeString(param.WhereType), DbUtils.RegEsc(WhereValue));
                     if (left_flag)
@@ -1059,7 +1062,7 @@ namespace LordaVia.Data
                     if (info.Name == WhereKey)
                     {
                         map_flag = true;
-                        if (info.PropertyType == typeof(string) || info.PropertyType == typeof(DateTime) || info.PropertyType == typeof(DateTime?))
+                        if (SubKey == "" && (info.PropertyType == typeof(string) || info.PropertyType == typeof(DateTime) || info.PropertyType == typeof(DateTime?)))
                         {
                             if (param.WhereType == WhereType.Like || param.WhereType == WhereType.NotLike || param.WhereType == WhereType.LikeLeft || param.WhereType == WhereType.LikeRight || param.WhereType == WhereType.Equal)
                             {
@@ -1208,7 +1211,8 @@ namespace LordaVia.Data
                 }
                 string WhereValue = param.Value.ToString().Replace("'", "''");
 
-                if (WhereValue.IndexOf("[") >= 0 && WhereValue.IndexOf("]") >= 0 && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
+                //值只是一个[字段名]时与该字段比较，其他值按值处理
+                if (Regex.IsMatch(WhereValue, @"^\[[^\[\]]+\]$") && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
                 {
                     str.AppendFormat("[{0}]{1}{2}", WhereKey, DbUtils.GetWhereTypeString(param.WhereType), DbUtils.RegEsc(WhereValue));
                     if (left_flag)
@@ -1716,7 +1720,8 @@ namespace LordaVia.Data
                     WhereKey = attr.ColName;
                 }
 
-                if (WhereValue.IndexOf("[") >= 0 && WhereValue.IndexOf("]") >= 0 && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
+                //值只是一个[字段名]时与该字段比较，其他值按值处理
+                if (Regex.IsMatch(WhereValue, @"^\[[^\[\]]+\]$") && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
                 {
                     str.AppendFormat("[{0}].[{1}]{2}{3}", tableName, WhereKey, DbUtils.GetWhereTypeString(param.WhereType), DbUtils.RegEsc(WhereValue));
                     if (left_flag)
@@ -2261,6 +2266,12 @@ namespace LordaVia.Data
             {
                 colKey = "id";
             }
+            //分页排除前页记录的键，多个主键时连成一个值
+            string pageKey = "";
+            foreach (string key in FPArray.SplitString(colKey))
+            {
+                pageKey = FPArray.Push(pageKey, string.Format("[{0}].[{1}]", tableName, key), " & ',' & ");
+            }
 
             string str_where = "1=1";
             string str_params = "";
@@ -2335,7 +2346,7 @@ namespace LordaVia.Data
             else
             {
                 int num = (pageindex - 1) * pagesize;
-                str.AppendFormat("SELECT TOP {0} {1} FROM {2} WHERE {3} AND [{4}].[{5}] NOT IN(SELECT TOP {6} [{4}].[{5}] FROM {2} WHERE {3} ORDER BY {7}) ORDER BY {7}", pagesize, str_keys, colFrom, str_where, tableName, colKey, num, str_params);
+                str.AppendFormat("SELECT TOP {0} {1} FROM {2} WHERE {3} AND {4} NOT IN(SELECT TOP {5} {4} FROM {2} WHERE {3} ORDER BY {6}) ORDER BY {6}", pagesize, str_keys, colFrom, str_where, pageKey, num, str_params);
             }
 
             return str.ToString();
