@@ -65,9 +65,8 @@ namespace LordaVia.Common
                 var item = new FPObject();
                 foreach (DataColumn dc in dt.Columns)
                 {
-                    // An empty cell comes back as DBNull.Value, not null. It therefore takes the
-                    // typed branches with the text "".
-                    if (r[dc.ColumnName] != null)
+                    // An empty cell comes back as DBNull.Value and is kept as null.
+                    if (r[dc.ColumnName] != DBNull.Value)
                     {
                         if (dc.DataType == typeof(int) || dc.DataType == typeof(Int32))
                         {

@@ -157,7 +157,7 @@ namespace LordaVia.Common
 
             foreach (KeyValuePair<string, object> kv in this.Distinct)
             {
-                str = FPArray.Push(str, kv.Key + "=" + kv.Value.ToString(), separator);
+                str = FPArray.Push(str, kv.Key + "=" + kv.Value, separator);
             }
             return str;
         }

@@ -310,7 +310,7 @@ namespace LordaVia.Common
 
             // Save with Modified writes only changed settings. RefreshSection makes later
             // ConfigurationManager reads load the new value instead of the cached section.
-            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            Configuration config = WebConfigurationManager.OpenWebConfiguration("~");
 
             if (AppSettingsKeyExists(strKey, config))
             {
@@ -351,7 +351,7 @@ namespace LordaVia.Common
         public static void ConnectionStringsSave(string ConnectionStringsName,string elementValue)
         {
 
-            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            Configuration config = WebConfigurationManager.OpenWebConfiguration("~");
 
             // This only updates an existing entry. An unknown name gives null here and throws
             // instead of adding the entry.

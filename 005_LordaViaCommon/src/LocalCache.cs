@@ -66,25 +66,31 @@ namespace LordaVia.Common
         public static void Set2(string name, string key, object value)
         {
             rwLock.AcquireWriterLock(500);
-            CacheItemPolicy Policy = new CacheItemPolicy();
-            Policy.Priority = CacheItemPriority.NotRemovable;
-            Dictionary<string, object> dict = null;
-            // The dictionary is modified in place, so readers that hold the cached instance see
-            // the new value at once.
-            if (Cache.Contains(name))
+            try
             {
-                dict = (Dictionary<string, object>)Cache[name];
-                dict[key] = value;
+                CacheItemPolicy Policy = new CacheItemPolicy();
+                Policy.Priority = CacheItemPriority.NotRemovable;
+                Dictionary<string, object> dict = null;
+                // The dictionary is modified in place, so readers that hold the cached instance see
+                // the new value at once.
+                if (Cache.Contains(name))
+                {
+                    dict = (Dictionary<string, object>)Cache[name];
+                    dict[key] = value;
+                }
+                else
+                {
+                    dict = new Dictionary<string, object>();
+                    dict.Add(key, value);
+                }
+                // Add leaves an existing entry and its policy untouched, and the in-place change above
+                // carries the update. The policy applies only when the group is first created.
+                Cache.Add(new CacheItem(name, dict), Policy);
             }
-            else
+            finally
             {
-                dict = new Dictionary<string, object>();
-                dict.Add(key, value);
+                rwLock.ReleaseWriterLock();
             }
-            // Add leaves an existing entry and its policy untouched, and the in-place change above
-            // carries the update. The policy applies only when the group is first created.
-            Cache.Add(new CacheItem(name, dict), Policy);
-            rwLock.ReleaseWriterLock();
         }
         /// <summary>  
         /// 设置二级节点缓存
@@ -93,24 +99,30 @@ namespace LordaVia.Common
         public static void Set2(string name, string key, object value, int expires)
         {
             rwLock.AcquireWriterLock(500);
-            Dictionary<string, object> dict = null;
-            if (Cache.Contains(name))
+            try
             {
-                dict = (Dictionary<string, object>)Cache[name];
-                dict[key] = value;
+                Dictionary<string, object> dict = null;
+                if (Cache.Contains(name))
+                {
+                    dict = (Dictionary<string, object>)Cache[name];
+                    dict[key] = value;
+                }
+                else
+                {
+                    dict = new Dictionary<string, object>();
+                    dict.Add(key, value);
+                }
+                CacheItemPolicy Policy = new CacheItemPolicy();
+                Policy.Priority = CacheItemPriority.Default;
+                Policy.SlidingExpiration = new TimeSpan(0, expires, 0);
+                // As in the other group writers, the sliding time takes effect only when the group is
+                // first created.
+                Cache.Add(new CacheItem(name, dict), Policy);
             }
-            else
+            finally
             {
-                dict = new Dictionary<string, object>();
-                dict.Add(key, value);
+                rwLock.ReleaseWriterLock();
             }
-            CacheItemPolicy Policy = new CacheItemPolicy();
-            Policy.Priority = CacheItemPriority.Default;
-            Policy.SlidingExpiration = new TimeSpan(0, expires, 0);
-            // As in the other group writers, the sliding time takes effect only when the group is
-            // first created.
-            Cache.Add(new CacheItem(name, dict), Policy);
-            rwLock.ReleaseWriterLock();
 
         }
         /// <summary>
@@ -120,25 +132,31 @@ namespace LordaVia.Common
         public static void Set2<T>(string name, string key, T value, int expires)
         {
             rwLock.AcquireWriterLock(500);
-            Dictionary<string, T> dict = null;
-            if (Cache.Contains(name))
+            try
             {
-                // A group must keep one value type throughout. A group stored as
-                // Dictionary<string,object> cannot be cast to Dictionary<string,T>, and the cast
-                // throws InvalidCastException.
-                dict = (Dictionary<string, T>)Cache[name];
-                dict[key] = value;
+                Dictionary<string, T> dict = null;
+                if (Cache.Contains(name))
+                {
+                    // A group must keep one value type throughout. A group stored as
+                    // Dictionary<string,object> cannot be cast to Dictionary<string,T>, and the cast
+                    // throws InvalidCastException.
+                    dict = (Dictionary<string, T>)Cache[name];
+                    dict[key] = value;
+                }
+                else
+                {
+                    dict = new Dictionary<string, T>();
+                    dict.Add(key, value);
+                }
+                CacheItemPolicy Policy = new CacheItemPolicy();
+                Policy.Priority = CacheItemPriority.Default;
+                Policy.SlidingExpiration = new TimeSpan(0, expires, 0);
+                Cache.Add(new CacheItem(name, dict), Policy);
             }
-            else
+            finally
             {
-                dict = new Dictionary<string, T>();
-                dict.Add(key, value);
+                rwLock.ReleaseWriterLock();
             }
-            CacheItemPolicy Policy = new CacheItemPolicy();
-            Policy.Priority = CacheItemPriority.Default;
-            Policy.SlidingExpiration = new TimeSpan(0, expires, 0);
-            Cache.Add(new CacheItem(name, dict), Policy);
-            rwLock.ReleaseWriterLock();
         }
         /// <summary>  
         /// 设置二级节点缓存
@@ -147,22 +165,28 @@ namespace LordaVia.Common
         public static void Set2(string name, string key, object value, DateTime exptime)
         {
             rwLock.AcquireWriterLock(500);
-            Dictionary<string, object> dict = null;
-            if (Cache.Contains(name))
+            try
             {
-                dict = (Dictionary<string, object>)Cache[name];
-                dict[key] = value;
+                Dictionary<string, object> dict = null;
+                if (Cache.Contains(name))
+                {
+                    dict = (Dictionary<string, object>)Cache[name];
+                    dict[key] = value;
+                }
+                else
+                {
+                    dict = new Dictionary<string, object>();
+                    dict.Add(key, value);
+                }
+                CacheItemPolicy Policy = new CacheItemPolicy();
+                Policy.Priority = CacheItemPriority.Default;
+                Policy.AbsoluteExpiration = exptime;
+                Cache.Add(new CacheItem(name, dict), Policy);
             }
-            else
+            finally
             {
-                dict = new Dictionary<string, object>();
-                dict.Add(key, value);
+                rwLock.ReleaseWriterLock();
             }
-            CacheItemPolicy Policy = new CacheItemPolicy();
-            Policy.Priority = CacheItemPriority.Default;
-            Policy.AbsoluteExpiration = exptime;
-            Cache.Add(new CacheItem(name, dict), Policy);
-            rwLock.ReleaseWriterLock();
 
         }
         /// <summary>
@@ -172,22 +196,28 @@ namespace LordaVia.Common
         public static void Set2<T>(string name, string key, T value, DateTime exptime)
         {
             rwLock.AcquireWriterLock(500);
-            Dictionary<string, T> dict = null;
-            if (Cache.Contains(name))
+            try
             {
-                dict = (Dictionary<string, T>)Cache[name];
-                dict[key] = value;
+                Dictionary<string, T> dict = null;
+                if (Cache.Contains(name))
+                {
+                    dict = (Dictionary<string, T>)Cache[name];
+                    dict[key] = value;
+                }
+                else
+                {
+                    dict = new Dictionary<string, T>();
+                    dict.Add(key, value);
+                }
+                CacheItemPolicy Policy = new CacheItemPolicy();
+                Policy.Priority = CacheItemPriority.Default;
+                Policy.AbsoluteExpiration = exptime;
+                Cache.Add(new CacheItem(name, dict), Policy);
             }
-            else
+            finally
             {
-                dict = new Dictionary<string, T>();
-                dict.Add(key, value);
+                rwLock.ReleaseWriterLock();
             }
-            CacheItemPolicy Policy = new CacheItemPolicy();
-            Policy.Priority = CacheItemPriority.Default;
-            Policy.AbsoluteExpiration = exptime;
-            Cache.Add(new CacheItem(name, dict), Policy);
-            rwLock.ReleaseWriterLock();
         }
         /// <summary>
         /// 读缓存
@@ -222,14 +252,20 @@ namespace LordaVia.Common
         {
             rwLock.AcquireReaderLock(100);
             object result = null;
-            if (Cache.Contains(name))
+            try
             {
-                // This reads only groups written with object values. Groups from the generic
-                // writers have a different dictionary type, and the cast throws.
-                Dictionary<string, object> dict = (Dictionary<string, object>)Cache[name];
-                if (dict != null && dict.ContainsKey(key)) result = dict[key];
+                if (Cache.Contains(name))
+                {
+                    // This reads only groups written with object values. Groups from the generic
+                    // writers have a different dictionary type, and the cast throws.
+                    Dictionary<string, object> dict = (Dictionary<string, object>)Cache[name];
+                    if (dict != null && dict.ContainsKey(key)) result = dict[key];
+                }
             }
-            rwLock.ReleaseReaderLock();
+            finally
+            {
+                rwLock.ReleaseReaderLock();
+            }
             return result;
         }
         /// <summary>  
@@ -239,14 +275,20 @@ namespace LordaVia.Common
         {
             rwLock.AcquireReaderLock(100);
             T result = default(T);
-            if (Cache.Contains(name))
+            try
             {
-                Dictionary<string, T> dict = (Dictionary<string, T>)Cache[name];
-                // A missing group or key gives default(T), which cannot be told apart from a
-                // stored default.
-                if (dict != null && dict.ContainsKey(value)) result = dict[value];
+                if (Cache.Contains(name))
+                {
+                    Dictionary<string, T> dict = (Dictionary<string, T>)Cache[name];
+                    // A missing group or key gives default(T), which cannot be told apart from a
+                    // stored default.
+                    if (dict != null && dict.ContainsKey(value)) result = dict[value];
+                }
             }
-            rwLock.ReleaseReaderLock();
+            finally
+            {
+                rwLock.ReleaseReaderLock();
+            }
             return result;
         }
         /// <summary>
@@ -268,21 +310,27 @@ namespace LordaVia.Common
             if (!string.IsNullOrEmpty(name) && !string.IsNullOrEmpty(key))
             {
                 rwLock.AcquireWriterLock(500);
-                if (Cache.Contains(name))
+                try
                 {
-                    Dictionary<string, object> dict = (Dictionary<string, object>)Cache[name];
-                    if (dict != null && dict.ContainsKey(key))
+                    if (Cache.Contains(name))
                     {
-                        CacheItemPolicy Policy = new CacheItemPolicy();
-                        Policy.Priority = CacheItemPriority.NotRemovable;
-                        dict.Remove(key);
-                        // The group is still cached, so the removal takes effect through the
-                        // shared dictionary. Add stores it again, as NotRemovable, only if the
-                        // entry vanished meanwhile.
-                        Cache.Add(new CacheItem(name, dict), Policy);
+                        Dictionary<string, object> dict = (Dictionary<string, object>)Cache[name];
+                        if (dict != null && dict.ContainsKey(key))
+                        {
+                            CacheItemPolicy Policy = new CacheItemPolicy();
+                            Policy.Priority = CacheItemPriority.NotRemovable;
+                            dict.Remove(key);
+                            // The group is still cached, so the removal takes effect through the
+                            // shared dictionary. Add stores it again, as NotRemovable, only if the
+                            // entry vanished meanwhile.
+                            Cache.Add(new CacheItem(name, dict), Policy);
+                        }
                     }
                 }
-                rwLock.ReleaseWriterLock();
+                finally
+                {
+                    rwLock.ReleaseWriterLock();
+                }
             }
         }
         /// <summary>
@@ -293,25 +341,31 @@ namespace LordaVia.Common
             if (!string.IsNullOrEmpty(name) && !string.IsNullOrEmpty(keys))
             {
                 rwLock.AcquireWriterLock(500);
-                if (Cache.Contains(name))
+                try
                 {
-                    Dictionary<string, object> dict = (Dictionary<string, object>)Cache[name];
-                    if (dict != null)
+                    if (Cache.Contains(name))
                     {
-                        CacheItemPolicy Policy = new CacheItemPolicy();
-                        Policy.Priority = CacheItemPriority.NotRemovable;
-                        // Keys not present in the group are skipped silently.
-                        foreach (string key in FPArray.SplitString(keys))
+                        Dictionary<string, object> dict = (Dictionary<string, object>)Cache[name];
+                        if (dict != null)
                         {
-                            if (dict.ContainsKey(key))
+                            CacheItemPolicy Policy = new CacheItemPolicy();
+                            Policy.Priority = CacheItemPriority.NotRemovable;
+                            // Keys not present in the group are skipped silently.
+                            foreach (string key in FPArray.SplitString(keys))
                             {
-                                dict.Remove(key);
+                                if (dict.ContainsKey(key))
+                                {
+                                    dict.Remove(key);
+                                }
                             }
+                            Cache.Add(new CacheItem(name, dict), Policy);
                         }
-                        Cache.Add(new CacheItem(name, dict), Policy);
                     }
                 }
-                rwLock.ReleaseWriterLock();
+                finally
+                {
+                    rwLock.ReleaseWriterLock();
+                }
             }
         }
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using LordaVia.Common;
 using Xunit;
 
@@ -74,9 +75,9 @@ namespace LordaVia.Tests
             Assert.Equal(5, list[0]["id"]);
             Assert.Equal(1.5m, list[0]["price"]);
             Assert.Equal("x", list[0]["name"]);
-            Assert.Equal(0, list[1]["id"]);
-            Assert.Equal(0m, list[1]["price"]);
-            Assert.Equal("", list[1]["name"]);
+            Assert.Null(list[1]["id"]);
+            Assert.Null(list[1]["price"]);
+            Assert.Null(list[1]["name"]);
 
             DataTable table = "[{\"id\":1,\"name\":\"a\"},{\"id\":2,\"name\":\"b\"}]".ToTable();
             Assert.Equal(2, table.Rows.Count);
@@ -145,6 +146,14 @@ namespace LordaVia.Tests
             LocalCache.Removes("group", "a,b");
             Assert.False(LocalCache.Contains("group", "a"));
             Assert.True(LocalCache.Contains("group", "c"));
+
+            // A group of another value type is refused, and the lock is given back for the next caller.
+            LocalCache.Set2<int>("typed", "a", 1, 5);
+            Assert.Throws<InvalidCastException>(() => LocalCache.Get("typed", "a"));
+            Assert.Throws<InvalidCastException>(() => LocalCache.Set2<int>("group", "d", 4, 5));
+            Assert.Throws<InvalidCastException>(() => LocalCache.Remove("typed", "a"));
+            Task.Run(() => LocalCache.Set2("group", "d", 4)).Wait();
+            Assert.Equal(4, LocalCache.Get("group", "d"));
 
             LocalCache.Set("short", "v", DateTime.Now.AddMilliseconds(300));
             Assert.Equal("v", LocalCache.Get<string>("short"));
