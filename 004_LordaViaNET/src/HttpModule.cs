@@ -62,7 +62,7 @@ namespace LordaVia.NET
                 }
 
                 //当前常规目录
-                curpath = rawpath.Substring(webpath.Length);
+                curpath = rawpath.StartsWith(webpath) ? rawpath.Substring(webpath.Length) : "";
                 if (curpath == "")
                 {
                     sitepath = homepath;
