@@ -131,7 +131,7 @@ namespace LordaVia.Tests
         }
 
         [Fact]
-        public void LocalCacheKeepsPlainAndGroupEntries()
+        public async Task LocalCacheKeepsPlainAndGroupEntries()
         {
             LocalCache.Set("plain", "v");
             Assert.Equal("v", LocalCache.Get("plain"));
@@ -152,7 +152,7 @@ namespace LordaVia.Tests
             Assert.Throws<InvalidCastException>(() => LocalCache.Get("typed", "a"));
             Assert.Throws<InvalidCastException>(() => LocalCache.Set2<int>("group", "d", 4, 5));
             Assert.Throws<InvalidCastException>(() => LocalCache.Remove("typed", "a"));
-            Task.Run(() => LocalCache.Set2("group", "d", 4)).Wait();
+            await Task.Run(() => LocalCache.Set2("group", "d", 4));
             Assert.Equal(4, LocalCache.Get("group", "d"));
 
             LocalCache.Set("short", "v", DateTime.Now.AddMilliseconds(300));
