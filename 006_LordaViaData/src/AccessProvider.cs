@@ -18,6 +18,10 @@ namespace LordaVia.Data
     {
         private string m_db_prefix = "";
         /// <summary>
+        /// 值只是一个[字段名]时与该字段比较，其他值按值处理
+        /// </summary>
+        private static readonly Regex FieldValue = new Regex(@"^\[[^\[\]]+\]$");
+        /// <summary>
         /// Access数据库提供者
         /// </summary>
         public AccessProvider(string db_prefix)
@@ -170,8 +174,7 @@ namespace LordaVia.Data
                 }
                 string WhereValue = param.Value.ToString().Replace("'", "''");
 
-                //值只是一个[字段名]时与该字段比较，其他值按值处理
-                if (Regex.IsMatch(WhereValue, @"^\[[^\[\]]+\]$") && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
+                if (FieldValue.IsMatch(WhereValue) && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
                 {
                     str.AppendFormat("[{0}]{1}{2}", WhereKey, DbUtils.GetWhereTypeString(param.WhereType), DbUtils.RegEsc(WhereValue));
                     if (left_flag)
@@ -667,8 +670,7 @@ namespace LordaVia.Data
                 }
                 string WhereValue = param.Value.ToString().Replace("'", "''");
 
-                //值只是一个[字段名]时与该字段比较，其他值按值处理
-                if (Regex.IsMatch(WhereValue, @"^\[[^\[\]]+\]$") && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
+                if (FieldValue.IsMatch(WhereValue) && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
                 {
                     str.AppendFormat("[{0}]{1}{2}", WhereKey, DbUtils.GetWhereTypeString(param.WhereType), DbUtils.RegEsc(WhereValue));
                     if (left_flag)
@@ -1211,8 +1213,7 @@ namespace LordaVia.Data
                 }
                 string WhereValue = param.Value.ToString().Replace("'", "''");
 
-                //值只是一个[字段名]时与该字段比较，其他值按值处理
-                if (Regex.IsMatch(WhereValue, @"^\[[^\[\]]+\]$") && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
+                if (FieldValue.IsMatch(WhereValue) && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
                 {
                     str.AppendFormat("[{0}]{1}{2}", WhereKey, DbUtils.GetWhereTypeString(param.WhereType), DbUtils.RegEsc(WhereValue));
                     if (left_flag)
@@ -1720,8 +1721,7 @@ namespace LordaVia.Data
                     WhereKey = attr.ColName;
                 }
 
-                //值只是一个[字段名]时与该字段比较，其他值按值处理
-                if (Regex.IsMatch(WhereValue, @"^\[[^\[\]]+\]$") && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
+                if (FieldValue.IsMatch(WhereValue) && param.WhereType != WhereType.Array && param.WhereType != WhereType.Array2)
                 {
                     str.AppendFormat("[{0}].[{1}]{2}{3}", tableName, WhereKey, DbUtils.GetWhereTypeString(param.WhereType), DbUtils.RegEsc(WhereValue));
                     if (left_flag)
