@@ -308,9 +308,11 @@ namespace LordaVia.Common
         public static void AppSettingsSave(string strKey, string newValue)
         {
 
-            // Save with Modified writes only changed settings. RefreshSection makes later
-            // ConfigurationManager reads load the new value instead of the cached section.
-            Configuration config = WebConfigurationManager.OpenWebConfiguration("~");
+            // Under Mono's web host, the one start.sh runs, this opens the site's web.config. Save with
+            // Modified writes the changed setting and keeps the file's other sections. RefreshSection
+            // does not reach the settings the running site has read: its ConfigurationManager reads
+            // keep the old value until the application restarts.
+            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
             if (AppSettingsKeyExists(strKey, config))
             {
@@ -351,7 +353,8 @@ namespace LordaVia.Common
         public static void ConnectionStringsSave(string ConnectionStringsName,string elementValue)
         {
 
-            Configuration config = WebConfigurationManager.OpenWebConfiguration("~");
+            // As in AppSettingsSave, this opens the site's web.config under Mono's web host.
+            Configuration config = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
 
             // This only updates an existing entry. An unknown name gives null here and throws
             // instead of adding the entry.
