@@ -18,11 +18,18 @@ namespace LordaVia.Tests
         private readonly Process server;
         private readonly int port;
 
-        public SiteHost()
+        public SiteHost() : this(null, true)
+        {
+        }
+
+        /// <param name="prepare">Changes the copy of the site before it is served.</param>
+        /// <param name="watchFiles">False serves it without the host's file watch, so a changed web.config restarts nothing.</param>
+        internal SiteHost(Action<string> prepare, bool watchFiles)
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "start.sh"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
             CopyDir(Path.Combine(root, "site"), Site);
+            if (prepare != null) prepare(Site);
             Directory.CreateDirectory(Path.Combine(Site, "bin"));
             foreach (string dll in new[] { "LordaVia.NET.dll", "LordaVia.Common.dll", "Newtonsoft.Json.dll" })
                 File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, dll), Path.Combine(Site, "bin", dll));
@@ -30,7 +37,9 @@ namespace LordaVia.Tests
             listener.Start();
             port = ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            server = Process.Start(new ProcessStartInfo("bash", string.Format("\"{0}\" \"{1}\" {2}", Path.Combine(root, "start.sh"), Site, port)) { UseShellExecute = false });
+            var start = new ProcessStartInfo("bash", string.Format("\"{0}\" \"{1}\" {2}", Path.Combine(root, "start.sh"), Site, port)) { UseShellExecute = false };
+            if (!watchFiles) start.EnvironmentVariables["MONO_MANAGED_WATCHER"] = "disabled";
+            server = Process.Start(start);
             for (int i = 0; ; i++)
             {
                 try { Get("/"); break; }
@@ -108,6 +117,31 @@ namespace LordaVia.Tests
             Assert.Contains("<h1>", File.ReadAllText(built));
             Assert.Contains("该目录不允许编译", host.Get("/private/_build"));
             Assert.Contains("系统重置成功", host.Get("/_reset"));
+        }
+    }
+
+    public class SiteSettingsTests
+    {
+        [Fact]
+        public void PageSavesSettingsAndKeepsTheOtherSection()
+        {
+            // Mono's host truncates web.config before it holds back the restart that the change sets off, so that
+            // restart can cut a save short. This copy is served on its own, without the file watch that restarts it.
+            using (var host = new SiteHost(site =>
+            {
+                string config = Path.Combine(site, "web.config");
+                File.WriteAllText(config, File.ReadAllText(config).Replace("</appSettings>",
+                    "</appSettings>\n  <connectionStrings>\n    <add name=\"main\" connectionString=\"Data Source=shop.db\" />\n  </connectionStrings>"));
+                File.WriteAllText(Path.Combine(site, "demo/save.aspx"), "<% LordaVia.Common.FPWebConfig.AppSettingsSave(\"title\", \"New title\"); " +
+                    "LordaVia.Common.FPWebConfig.ConnectionStringsSave(\"main\", \"Data Source=other.db\"); %>settings saved");
+            }, false))
+            {
+                Assert.Contains("settings saved", host.Get("/demo/save.aspx"));
+                string saved = File.ReadAllText(Path.Combine(host.Site, "web.config"));
+                Assert.Contains("key=\"webpath\"", saved);
+                Assert.Contains("value=\"New title\"", saved);
+                Assert.Contains("Data Source=other.db", saved);
+            }
         }
     }
 }
