@@ -4,7 +4,7 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 if [ $# -eq 0 ]; then
-    dotnet build 004_LordaViaNET/src/LordaVia.NET.csproj -nologo -v q -o site/bin
+    dotnet build LordaVia.NET/LordaVia.NET.csproj -nologo -v q -o site/bin
 fi
 site=$(realpath "${1:-site}")
 port=${2:-8080}
