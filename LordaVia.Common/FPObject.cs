@@ -43,11 +43,11 @@ namespace LordaVia.Common
                 m_isjson = false;
                 if (fpstr.IsNotNullOrEmpty())
                 {
-                    foreach (string fpstr1 in fpstr.ToArray(new string[] { ";", "|" }))
+                    foreach (string pair in fpstr.ToArray(new string[] { ";", "|" }))
                     {
-                        string fpstr2 = fpstr1.ToArray(new string[] { "=", ":" }, 2)[0];
-                        string fpstr3 = fpstr1.ToArray(new string[] { "=", ":" }, 2)[1];
-                        _properties[fpstr2] = fpstr3;
+                        string key = pair.ToArray(new string[] { "=", ":" }, 2)[0];
+                        string value = pair.ToArray(new string[] { "=", ":" }, 2)[1];
+                        _properties[key] = value;
                     }
                 }
             }
@@ -69,11 +69,11 @@ namespace LordaVia.Common
             {
                 if (fpstr.IsNotNullOrEmpty())
                 {
-                    foreach (string fpstr1 in fpstr.ToArray(new string[] { ";", "|" }))
+                    foreach (string pair in fpstr.ToArray(new string[] { ";", "|" }))
                     {
-                        string fpstr2 = fpstr1.ToArray(new string[] { "=", ":" }, 2)[0];
-                        string fpstr3 = fpstr1.ToArray(new string[] { "=", ":" }, 2)[1];
-                        _properties[fpstr2] = fpstr3;
+                        string key = pair.ToArray(new string[] { "=", ":" }, 2)[0];
+                        string value = pair.ToArray(new string[] { "=", ":" }, 2)[1];
+                        _properties[key] = value;
                     }
                 }
             }

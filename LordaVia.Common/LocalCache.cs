@@ -271,7 +271,7 @@ namespace LordaVia.Common
         /// <summary>  
         /// 泛型读二级结点
         /// </summary>  
-        public static T Get<T>(string name, string value)
+        public static T Get<T>(string name, string key)
         {
             rwLock.AcquireReaderLock(100);
             T result = default(T);
@@ -282,7 +282,7 @@ namespace LordaVia.Common
                     Dictionary<string, T> dict = (Dictionary<string, T>)Cache[name];
                     // A missing group or key gives default(T), which cannot be told apart from a
                     // stored default.
-                    if (dict != null && dict.ContainsKey(value)) result = dict[value];
+                    if (dict != null && dict.ContainsKey(key)) result = dict[key];
                 }
             }
             finally

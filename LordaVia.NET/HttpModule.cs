@@ -75,10 +75,10 @@ namespace LordaVia.NET
                 //目录编译设置
                 //-1没有访问权限 0不编译 1动态编译 2重新编译
                 int bflag = 0;
-                string bpath = LordaVia.Common.FPWebConfig.GetPathAppSetting(webpath + sitepath, "builder", "null");
-                if (bpath != "null")
+                string builder = LordaVia.Common.FPWebConfig.GetPathAppSetting(webpath + sitepath, "builder", "null");
+                if (builder != "null")
                 {
-                    bflag = LordaVia.Common.FPUtils.StrToInt(bpath, 1);
+                    bflag = LordaVia.Common.FPUtils.StrToInt(builder, 1);
                 }
 
                 //编译视图
