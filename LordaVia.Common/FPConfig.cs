@@ -29,11 +29,11 @@ namespace LordaVia.Common
                     {
                         if (attribute.Name.ToString() == "key")
                         {
-                            key = attribute.Value.ToString();
+                            key = attribute.Value;
                         }
                         else if (attribute.Name.ToString() == "value")
                         {
-                            value = attribute.Value.ToString();
+                            value = attribute.Value;
                         }
                     }
                     if (key != "")

@@ -20,8 +20,7 @@ namespace LordaVia.Common
             {
                 // The value's text form is parsed, so any type whose ToString yields digits
                 // converts.
-                string tobja = obj.ToString();
-                return FPUtils.ToInt(tobja);
+                return FPUtils.ToInt(obj.ToString());
             }
             return FPUtils.ToInt(obj);    
         }
