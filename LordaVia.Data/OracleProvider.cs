@@ -2429,10 +2429,10 @@ namespace LordaVia.Data
 				}
 			}
 			sb_sql.Append(temp_sql);
-			string whrere_sql = CreateWhere(dbparamlist, sqlparams);
-			if (whrere_sql != "")
+			string where_sql = CreateWhere(dbparamlist, sqlparams);
+			if (where_sql != "")
 			{
-				sb_sql.Append(" WHERE " + whrere_sql);
+				sb_sql.Append(" WHERE " + where_sql);
 			}
 			return sb_sql.ToString();
 
